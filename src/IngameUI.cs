@@ -51,15 +51,15 @@ public class IngameUI : MonoBehaviour
     }
     public void OpenPause()
     {
-
+        MainMenuUI.Singleton.OpenMenu();
     }
     public void ToggleSFX()
     {
-
+        MainMenuUI.Singleton.ToggleSFX();
     }
 
     public void ToggleMusic()
     {
-
+        MainMenuUI.Singleton.ToggleMusic();
     }
 }

@@ -77,7 +77,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job2_SoundButtonsMuteAndGreyTheirIcons()
+    public void Job2_MenuAndHudSoundButtonsMuteAndGreyTheirIconsAndHudPauses()
     {
         var scene = Start("wait 0.1", "button music", "button sfx");
         Assert.Equal(-80, Mixer(scene, "MusicVolume"));
@@ -90,6 +90,16 @@ public class JobTests
         Assert.Equal(0, Mixer(scene, "SFXVolume"));
         Assert.Equal(Color.white, scene.menuUI.musicImage.color);
         Assert.Equal(Color.white, scene.menuUI.sfxImage.color);
+
+        Play(scene, "button play", "button hud-music", "button hud-sfx");
+        Assert.Equal(-80, Mixer(scene, "MusicVolume"));
+        Assert.Equal(-80, Mixer(scene, "SFXVolume"));
+        Assert.Equal(Color.gray, scene.menuUI.musicImage.color);
+        Assert.Equal(Color.gray, scene.menuUI.sfxImage.color);
+
+        Play(scene, "button pause");
+        Assert.True(scene.menu.activeSelf);
+        Assert.Equal(0, Time.timeScale);
     }
 
     [Fact]
