@@ -22,13 +22,14 @@ public class Scene
     public readonly List<UpgradeButton> upgradeButtons = new List<UpgradeButton>();
     public readonly Dictionary<string, (GameObject panel, Action click)> buttons = new Dictionary<string, (GameObject, Action)>();
 
-    /// <summary>Starts a new scene; the game opens on the menu with the rocket hidden.</summary>
+    /// <summary>Starts a new scene and runs its first frame: the game opens on the menu with the rocket hidden.</summary>
     public static Scene Load()
     {
         Engine.NewScene();
         var scene = new Scene();
         scene.BuildWorld();
         scene.BuildCanvas();
+        Engine.Frame();
         return scene;
     }
 
