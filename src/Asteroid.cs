@@ -26,7 +26,7 @@ public class Asteroid : MonoBehaviour
         if (other.transform.CompareTag("Asteroid") && otherSpeed*other.rigidbody.mass> _rb.mass*10)
         {
             // The rocket counts as an "Asteroid" here, so hitting a rock fires that rock's colour
-            // power-up; white or green rocks start no timed effect.
+            // power-up; a green rock heals and a white one does nothing.
             if(other.transform.GetComponent<Rocket>() != null)
             {
                 other.transform.GetComponent<Rocket>().PowerUp(GetComponent<SpriteRenderer>().color,-1);

@@ -323,7 +323,7 @@ public class Rocket : MonoBehaviour
 
     /// <summary>
     /// Restarts the timer of the matching power-up, so a second pickup replaces the first instead
-    /// of stacking. Green is not handled here.
+    /// of stacking. Green heals at once and has no timer to restart.
     /// </summary>
     public void PowerUp(Color color, float time = -1)
     {
@@ -359,6 +359,8 @@ public class Rocket : MonoBehaviour
             }
             moneyRoutine = StartCoroutine(PowerUpRoutine(color,time));
         }
+        if (color == Color.green)
+            StartCoroutine(PowerUpRoutine(color,time));
     }
 
     IEnumerator PowerUpRoutine(Color color, float time)

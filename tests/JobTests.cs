@@ -220,6 +220,21 @@ public class JobTests
     }
 
     [Fact]
+    public void Job6_AGreenRockHealsTheRocketUpToHundred()
+    {
+        var scene = Launched();
+        scene.rocket.PowerUp(Color.cyan);
+        foreach (var (health, healed) in new[] { (50, 60), (95, 100) })
+        {
+            scene.rocket.health = health;
+            var green = Rock(scene, 0);
+            green.GetComponent<SpriteRenderer>().color = Color.green;
+            Throw(scene, green, 25);
+            Assert.Equal(healed, scene.rocket.health);
+        }
+    }
+
+    [Fact]
     public void Job6_ARockTooHeavyForTheHitStaysWhole()
     {
         var scene = Launched();
