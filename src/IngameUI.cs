@@ -36,16 +36,16 @@ public class IngameUI : MonoBehaviour
     }
     public void OpenUpgrade()
     {
-        if (!_upgrade.gameObject.activeSelf)
+        if (!_upgrade._upgradeWindow.gameObject.activeSelf)
         {
-            _upgrade.gameObject.SetActive(true);
+            _upgrade._upgradeWindow.gameObject.SetActive(true);
             // Opening upgrades resets the run and freezes time; closing it resumes.
             Rocket.Singleton.ResetGame();
             Time.timeScale = 0;
         }
         else
         {
-            _upgrade.gameObject.SetActive(false);
+            _upgrade._upgradeWindow.gameObject.SetActive(false);
             Time.timeScale = 1;
         }
     }

@@ -334,6 +334,14 @@ public class JobTests
         Play(scene, "key Space", "wait 0.1", "key R", "button restart", "wait 0.1");
         Assert.False(scene.restartWindow.activeSelf);
         Assert.False(scene.rocket.isLaunched);
+
+        Play(scene, "key Space", "axis Vertical 1", "wait 0.5", "button upgrades");
+        Assert.True(scene.upgradeWindow.activeSelf);
+        Assert.Equal(0, Time.timeScale);
+        Assert.Equal(Vector3.zero, scene.rocket.transform.position);
+        Play(scene, "button upgrades");
+        Assert.False(scene.upgradeWindow.activeSelf);
+        Assert.Equal(1, Time.timeScale);
     }
 
     [Fact]
