@@ -43,16 +43,22 @@ public class JobTests
         Play(scene, "wait 0.5");
     }
 
-    static float Mixer(Scene scene, string name)
+    /// <summary>Both mixer volumes and both icons of the menu are at these values.</summary>
+    static void AssertSound(Scene scene, float volume, Color icon)
     {
-        scene.menuUI.mixer.GetFloat(name, out var value);
-        return value;
+        foreach (var name in new[] { "MusicVolume", "SFXVolume" })
+        {
+            scene.menuUI.mixer.GetFloat(name, out var value);
+            Assert.Equal(volume, value);
+        }
+        Assert.Equal(icon, scene.menuUI.musicImage.color);
+        Assert.Equal(icon, scene.menuUI.sfxImage.color);
     }
 
     [Fact]
     public void Job1_MenuOpensHidesTheRocketPausesResumesAndQuits()
     {
-        var scene = Start("wait 0.1");
+        var scene = Start();
         Assert.True(scene.menu.activeSelf);
         Assert.False(scene.rocket.GetComponent<SpriteRenderer>().enabled);
 
@@ -79,23 +85,12 @@ public class JobTests
     [Fact]
     public void Job2_MenuAndHudSoundButtonsMuteAndGreyTheirIconsAndHudPauses()
     {
-        var scene = Start("wait 0.1", "button music", "button sfx");
-        Assert.Equal(-80, Mixer(scene, "MusicVolume"));
-        Assert.Equal(-80, Mixer(scene, "SFXVolume"));
-        Assert.Equal(Color.gray, scene.menuUI.musicImage.color);
-        Assert.Equal(Color.gray, scene.menuUI.sfxImage.color);
-
+        var scene = Start("button music", "button sfx");
+        AssertSound(scene, -80, Color.gray);
         Play(scene, "button music", "button sfx");
-        Assert.Equal(0, Mixer(scene, "MusicVolume"));
-        Assert.Equal(0, Mixer(scene, "SFXVolume"));
-        Assert.Equal(Color.white, scene.menuUI.musicImage.color);
-        Assert.Equal(Color.white, scene.menuUI.sfxImage.color);
-
+        AssertSound(scene, 0, Color.white);
         Play(scene, "button play", "button hud-music", "button hud-sfx");
-        Assert.Equal(-80, Mixer(scene, "MusicVolume"));
-        Assert.Equal(-80, Mixer(scene, "SFXVolume"));
-        Assert.Equal(Color.gray, scene.menuUI.musicImage.color);
-        Assert.Equal(Color.gray, scene.menuUI.sfxImage.color);
+        AssertSound(scene, -80, Color.gray);
 
         Play(scene, "button pause");
         Assert.True(scene.menu.activeSelf);
@@ -347,7 +342,7 @@ public class JobTests
     [Fact]
     public void Job11_MusicFollowsTheRun()
     {
-        var scene = Start("wait 0.1");
+        var scene = Start();
         var source = scene.music.GetComponent<AudioSource>();
         Assert.Equal("Menu", source.clip.name);
         Play(scene, "button play", "wait 0.1");

@@ -131,7 +131,15 @@ namespace UnityEngine
 
         static void Step(Coroutine coroutine)
         {
-            coroutine.done = !coroutine.routine.MoveNext();
+            try
+            {
+                coroutine.done = !coroutine.routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                coroutine.done = true;
+                Console.Error.WriteLine(e);
+            }
             coroutine.frame = frame;
             coroutine.wakeAt = clock + ((coroutine.routine.Current as WaitForSeconds)?.seconds ?? 0);
         }
@@ -143,7 +151,7 @@ namespace UnityEngine
 
         static void Each(string message)
         {
-            foreach (var behaviour in Live<MonoBehaviour>())
+            foreach (var behaviour in components.OfType<MonoBehaviour>().ToList())
             {
                 if (Alive(behaviour))
                 {
@@ -190,8 +198,8 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     var (a, b) = (colliders[i], colliders[j]);
-                    if (ReferenceEquals(a.attachedRigidbody, b.attachedRigidbody) || !Alive(a) || !Alive(b)
-                        || Vector2.Distance(a.transform.position, b.transform.position) >= a.worldRadius + b.worldRadius)
+                    if (!Alive(a) || !Alive(b) || Vector2.Distance(a.transform.position, b.transform.position) >= a.worldRadius + b.worldRadius
+                        || ReferenceEquals(a.attachedRigidbody, b.attachedRigidbody))
                     {
                         continue;
                     }

@@ -10,18 +10,15 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int _lastId;
-        internal readonly int id = ++_lastId;
         internal bool destroyed;
-        string _name;
 
-        public virtual string name { get => _name; set => _name = value; }
+        public virtual string name { get; set; }
 
         public static bool operator ==(Object a, Object b) => ReferenceEquals(Live(a), Live(b));
         public static bool operator !=(Object a, Object b) => !(a == b);
         static Object Live(Object o) => o is null || o.destroyed ? null : o;
         public override bool Equals(object other) => ReferenceEquals(this, other);
-        public override int GetHashCode() => id;
+        public override int GetHashCode() => base.GetHashCode();
 
         public static void Destroy(Object obj) => Engine.Destroy(obj);
 
