@@ -94,7 +94,6 @@ namespace UnityEngine
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public string state { get; private set; }
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.GetValueOrDefault(name);
         public void Play(string stateName, int layer, float normalizedTime) => state = stateName;
     }
 
