@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (no engine code): the components that the scripts use for physics,
 // drawing, sound, UI and events, each keeping the values that the host prints; nothing is drawn or heard.
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {

@@ -46,10 +46,13 @@ namespace UnityEngine
             {
                 source.time += Time.fixedDeltaTime;
             }
-            foreach (var behaviour in Live<MonoBehaviour>().Where(b => !b.started))
+            foreach (var behaviour in components.OfType<MonoBehaviour>().ToList())
             {
-                behaviour.started = true;
-                Call(behaviour, "Start", null);
+                if (!behaviour.started && Alive(behaviour))
+                {
+                    behaviour.started = true;
+                    Call(behaviour, "Start", null);
+                }
             }
             if (Time.timeScale > 0)
             {
