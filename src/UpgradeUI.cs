@@ -9,7 +9,7 @@ public class UpgradeUI : MonoBehaviour
 
     public TextMeshProUGUI _resultTMP;
     public int distanceStat;
-    public int distanceRec;
+    public int distanceRec = int.MaxValue;
     public int asteroidStat;
     public int asteroidRec;
     public int moneyStat;
@@ -73,9 +73,6 @@ public class UpgradeUI : MonoBehaviour
         if(distanceStat < distanceRec){distanceRec = distanceStat;}
         if(moneyStat > moneyRec){moneyRec = moneyStat;}
 
-        // distanceRec is overwritten with this run's distance on every call, whatever the
-        // comparison above found.
-        distanceRec = distanceStat;
         _resultTMP.text = text;
     }
 

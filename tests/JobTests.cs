@@ -174,7 +174,16 @@ public class JobTests
         Assert.True(scene.restartWindow.activeSelf);
         Play(scene, "wait 1.2");
         Assert.Equal(0, scene.restartWindow.transform.localPosition.y, 3);
-        Assert.Equal("расстояние: 3000\nастероиды: 0\nзаработано: 0\nвремя: 0", scene.upgradeUI._resultTMP.text);
+        Assert.Equal("расстояние: 3000 <color=green>рекорд</color>\nастероиды: 0\nзаработано: 0\nвремя: 0", scene.upgradeUI._resultTMP.text);
+
+        // A worse run in between leaves the best distance the record to beat.
+        foreach (var (y, record) in new[] { (1000, true), (500, false), (800, false) })
+        {
+            Play(scene, "button restart", "key Space", "wait 0.1");
+            scene.rocket.transform.position = new Vector3(0, y, 0);
+            Play(scene, "wait 0.02", "key R");
+            Assert.Equal(record, scene.upgradeUI._resultTMP.text.Contains("рекорд"));
+        }
     }
 
     [Fact]
