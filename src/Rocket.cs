@@ -73,6 +73,7 @@ public class Rocket : MonoBehaviour
     Coroutine drillRoutine;
     Coroutine speedRoutine;
     Coroutine moneyRoutine;
+    Coroutine launchRoutine;
     #endregion
     void Awake()
     {
@@ -149,7 +150,7 @@ public class Rocket : MonoBehaviour
         PowerUp(Color.red,3);
         PowerUp(Color.cyan,3);
         PowerUp(Color.blue,3);
-        StartCoroutine(LaunchingRoutine());
+        launchRoutine = StartCoroutine(LaunchingRoutine());
     }
 
     IEnumerator LaunchingRoutine()
@@ -277,6 +278,11 @@ public class Rocket : MonoBehaviour
         fuel = 100;
         _rb.velocity = Vector2.zero;
         isLaunched = false;
+        isLauncing = false;
+        if(launchRoutine != null)
+        {
+            StopCoroutine(launchRoutine);
+        }
         transform.position = _startPos;
         transform.eulerAngles = Vector3.zero;
         _startSlider.gameObject.SetActive(true);
