@@ -67,7 +67,7 @@ public class UpgradeUI : MonoBehaviour
         string text =   "расстояние: " + distanceStat + (distanceStat < distanceRec ? " <color=green>рекорд</color>" : "") +"\n" +
                         "астероиды: " + asteroidStat + (asteroidStat > asteroidRec ? " <color=green>рекорд</color>" : "") +"\n" +
                         "заработано: " + moneyStat + (moneyStat > moneyRec ? " <color=green>рекорд</color>" : "") +"\n" +
-                        "время: " + Mathf.Ceil((float)time);
+                        "время: " + Mathf.Ceil(time);
         // Records update after the text is built, so the marks compare against the previous run.
         if(asteroidStat > asteroidRec){asteroidRec = asteroidStat;}
         if(distanceStat < distanceRec){distanceRec = distanceStat;}
