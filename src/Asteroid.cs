@@ -8,7 +8,7 @@ public class Asteroid : MonoBehaviour
     
     private bool canReact;
     public Sprite[] sprites;
-    private Animator _amtr;
+    private Animator _anim;
     private Rigidbody2D _rb;
 
     /// <summary>
@@ -64,7 +64,7 @@ public class Asteroid : MonoBehaviour
         {
             GetComponent<SpriteRenderer>().color = Color.white;
         }
-        _amtr = GetComponent<Animator>();
+        _anim = GetComponent<Animator>();
         _rb = GetComponent<Rigidbody2D>();
         canReact = false;
         // Destroy waits until the end of the frame, so the lines below still run on a size-0
@@ -87,7 +87,7 @@ public class Asteroid : MonoBehaviour
 
     void Update()
     {
-        _amtr.SetFloat("Speed",_rb.velocity.magnitude);
+        _anim.SetFloat("Speed",_rb.velocity.magnitude);
     }
 
     void OnMouseDown()
