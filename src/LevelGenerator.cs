@@ -65,8 +65,8 @@ public class LevelGenerator : MonoBehaviour
                 // the array length. Random.Range has an exclusive upper bound, so one of the two
                 // highest unlocked entries is picked: at tier 3 that means index 1 or 2.
                 int layer = Mathf.Min(objectsToSpawn.Length, ((int)(rocketPos.magnitude/newLayerDistance))+1);
-                int maxLayer = Mathf.Max(0,layer-2);
-                GameObject obj = objectsToSpawn[Random.Range(maxLayer, layer)];
+                int minLayer = Mathf.Max(0,layer-2);
+                GameObject obj = objectsToSpawn[Random.Range(minLayer, layer)];
 
                 Vector2 randomPos = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f)).normalized;
                 // Spawns in the near half of the ring between createDistance and destroyDistance,
