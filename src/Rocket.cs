@@ -262,8 +262,8 @@ public class Rocket : MonoBehaviour
     void PowerupPaint()
     {
         _shield.GetComponent<SpriteRenderer>().enabled = shieldPowerup;
-        transform.GetChild(1).GetComponent<SpriteRenderer>().color = drillPowerup? Color.red : Color.white;
-        transform.GetChild(0).GetComponent<TrailRenderer>().startColor = speedPowerup? Color.blue : Color.white;
+        _drill.GetComponent<SpriteRenderer>().color = drillPowerup? Color.red : Color.white;
+        _trail.GetComponent<TrailRenderer>().startColor = speedPowerup? Color.blue : Color.white;
     }
 
     public void ResetGame()
