@@ -23,7 +23,7 @@ public class Rocket : MonoBehaviour
     #region Drill
     public float DrillScale;
     #endregion
-    #region Rounding
+    #region Turning
     public float Agility;
     #endregion
     #region HP
@@ -43,7 +43,7 @@ public class Rocket : MonoBehaviour
     public Color SpriteColor;
     #endregion
     #endregion
-    #region Rigidbody triads
+    #region Movement
     private Vector2 movement;
     public bool isLaunched;
     public bool isLauncing;
