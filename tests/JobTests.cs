@@ -56,7 +56,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job1_MenuOpensHidesTheRocketPausesResumesAndQuits()
+    public void MenuOpensHidesTheRocketPausesResumesAndQuits()
     {
         var scene = Start();
         Assert.True(scene.menu.activeSelf);
@@ -83,7 +83,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job2_MenuAndHudSoundButtonsMuteAndGreyTheirIconsAndHudPauses()
+    public void MenuAndHudSoundButtonsMuteAndGreyTheirIconsAndHudPauses()
     {
         var scene = Start("button music", "button sfx");
         AssertSound(scene, -80, Color.gray);
@@ -98,7 +98,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job3_LaunchAtHalfPowerOrMoreBoostsStraightUpWithPowerUps()
+    public void LaunchAtHalfPowerOrMoreBoostsStraightUpWithPowerUps()
     {
         var scene = Start("button play", "wait 0.8");
         Assert.Equal(scene.slider.curve.Evaluate(scene.music.GetComponent<AudioSource>().time), scene.slider.power, 3);
@@ -116,7 +116,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job3_LaunchUnderHalfPowerGivesNoBoost()
+    public void LaunchUnderHalfPowerGivesNoBoost()
     {
         var scene = Launched();
         Assert.True(scene.slider.power < 0.5f);
@@ -126,7 +126,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job4_FlightTurnsThrustsCapsBrakesAndDies()
+    public void FlightTurnsThrustsCapsBrakesAndDies()
     {
         var scene = Launched();
         // The first step of each wait still has the input of the frame before.
@@ -157,7 +157,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job5_HitsTakeHealthUnlessShieldedAndDeathOpensTheResults()
+    public void HitsTakeHealthUnlessShieldedAndDeathOpensTheResults()
     {
         var scene = Start("button play");
         Throw(scene, Rock(scene, 0), 5);
@@ -187,7 +187,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job5_DamageIsNeverUnderOne()
+    public void DamageIsNeverUnderOne()
     {
         var scene = Start("button play");
         scene.rocket.Armor = 20;
@@ -196,7 +196,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job6_HardHitsAndClicksSplitRocksIntoSmallerShards()
+    public void HardHitsAndClicksSplitRocksIntoSmallerShards()
     {
         var scene = Launched();
         var rock = Rock(scene, 1);
@@ -224,7 +224,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job6_AGreenRockHealsTheRocketUpToHundred()
+    public void AGreenRockHealsTheRocketUpToHundred()
     {
         var scene = Launched();
         scene.rocket.PowerUp(Color.cyan);
@@ -239,7 +239,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job6_ARockTooHeavyForTheHitStaysWhole()
+    public void ARockTooHeavyForTheHitStaysWhole()
     {
         var scene = Launched();
         var rock = Rock(scene, 2);
@@ -250,7 +250,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job7_RocksSpawnInTheRingFromTheUnlockedTierAndFarOnesGo()
+    public void RocksSpawnInTheRingFromTheUnlockedTierAndFarOnesGo()
     {
         var scene = Launched();
         scene.rocket.transform.position = new Vector3(0, 100, 0);
@@ -272,7 +272,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job8_HudFollowsTheRocketAndPulsesGoldWhileMoneyIsDoubled()
+    public void HudFollowsTheRocketAndPulsesGoldWhileMoneyIsDoubled()
     {
         var scene = Start("button play", "wait 0.1");
         Assert.Equal("3000", scene.hud._distance.text);
@@ -295,7 +295,7 @@ public class JobTests
     static UpgradeButton Button(Scene scene, string property) => scene.upgradeButtons.Single(b => b.propertyName == property);
 
     [Fact]
-    public void Job9_BuyingRaisesThePropertyForItsCostAndColourShowsNextRun()
+    public void BuyingRaisesThePropertyForItsCostAndColourShowsNextRun()
     {
         var scene = Launched();
         Play(scene, "key R", "button to-upgrades");
@@ -310,7 +310,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job9_LevelStopsAtTen()
+    public void UpgradeLevelStopsAtTen()
     {
         var scene = Launched();
         Play(scene, "key R", "button to-upgrades");
@@ -321,7 +321,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_WindowsAfterDeathPauseAndStartANewRun()
+    public void WindowsAfterDeathPauseAndStartANewRun()
     {
         var scene = Launched();
         Play(scene, "axis Vertical 1", "wait 1", "key R", "wait 1", "button to-upgrades");
@@ -349,7 +349,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_MusicFollowsTheRun()
+    public void MusicFollowsTheRun()
     {
         var scene = Start();
         var source = scene.music.GetComponent<AudioSource>();
@@ -366,7 +366,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job12_GoalCompassAndParallax()
+    public void GoalCompassAndParallax()
     {
         var scene = Launched();
         scene.rocket.transform.position = new Vector3(0, 2990, 0);
